@@ -40,7 +40,7 @@ namespace MyListView {
 		}
 
 		/// <summary>
-		/// The TextBlock of a label is named after the group property it stands for.
+		/// The Tag of a label's TextBlock holds the group property it stands for.
 		/// </summary>
 		protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e) {
 			TextBlock tTextBlock = e.OriginalSource as TextBlock;
@@ -50,7 +50,7 @@ namespace MyListView {
 				Children.Remove(tLabel);
 
 				if (RemoveGroup != null)
-					RemoveGroup(tTextBlock.Name);
+					RemoveGroup((string)tTextBlock.Tag);
 			}
 
 			base.OnMouseLeftButtonDown(e);

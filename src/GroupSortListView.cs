@@ -58,8 +58,8 @@ namespace MyListView {
 			DependencyProperty.Register("GroupSortListViewColumnHeaderNotSortedStyle", typeof(string), typeof(GroupSortListView), new UIPropertyMetadata(""));
 
 		/// <summary>
-		/// The default sort runs before base.OnInitialized, so ItemsSource must already be set at
-		/// this point. Otherwise GetDefaultView gets null and Sort fails on it.
+		/// The default sort runs before base.OnInitialized, so ItemsSource may still be unset at
+		/// this point. Sort then goes to Items, which hands it on once ItemsSource is set.
 		/// </summary>
 		protected override void OnInitialized(EventArgs e) {
 			//Turn off dragging in ListView instance
@@ -257,15 +257,15 @@ namespace MyListView {
 		}
 
 		/// <summary>
-		/// This replaces any earlier sort, so only one sort key is active at a time. It works on
-		/// the shared default view of ItemsSource, so other controls bound to the same source see
-		/// the same order.
+		/// This replaces any earlier sort, so only one sort key is active at a time. Through Items
+		/// it works on the shared default view of ItemsSource, so other controls bound to the same
+		/// source see the same order.
 		/// </summary>
 		private void Sort(string sortBy, ListSortDirection direction) {
 
 			lastDirection = direction;
 
-			ICollectionView dataView = CollectionViewSource.GetDefaultView(this.ItemsSource);
+			ICollectionView dataView = this.Items;
 
 			dataView.SortDescriptions.Clear();
 			SortDescription sd = new SortDescription(sortBy, direction);
@@ -330,8 +330,8 @@ namespace MyListView {
 		}
 
 		/// <summary>
-		/// This builds a bordered, beige label carrying the header text, with the TextBlock named
-		/// after the group property. It is turned into XAML text and stored in dataObject for the
+		/// This builds a bordered, beige label carrying the header text, with the TextBlock's Tag
+		/// holding the group property. It is turned into XAML text and stored in dataObject for the
 		/// drag.
 		/// </summary>
 		private void SerializeGroupObject(string groupName, string headerName) {
@@ -350,7 +350,7 @@ namespace MyListView {
 			TextBlock xamlTextBlock = new TextBlock();
 
 			//These attributes are from the TextBlock class
-			xamlTextBlock.Name = groupName;
+			xamlTextBlock.Tag = groupName;
 			// The spaces pad the text inside the border. For example, a header "Dept" becomes "
 			// Dept ".
 			xamlTextBlock.Text = " " + headerName + " ";

@@ -324,7 +324,9 @@ namespace MyListView
             // Stored before the view is touched so the next click on the same column toggles from
             // this direction.
             lastDirection = direction;
-            ICollectionView dataView = CollectionViewSource.GetDefaultView(this.ItemsSource);
+            // Items keeps the sort when ItemsSource is still unset and hands it on to the source's
+            // default view once it is set.
+            ICollectionView dataView = this.Items;
 
             // Clearing first keeps at most one sort key; sorting never stacks on top of an earlier
             // column.
@@ -399,7 +401,7 @@ namespace MyListView
 
             TextBlock tb = new TextBlock();
 
-            tb.Name = groupName;
+            tb.Tag = groupName;
             // Padding spaces give the label some room inside its border, so "Name" is shown as "
             // Name ".
             tb.Text = " " + headerName + " ";
@@ -415,7 +417,7 @@ namespace MyListView
             b.IsHitTestVisible = false;
 
             // The border is flattened to a XAML string so the drop target can rebuild the header
-            // label; the TextBlock name carries the group property name with it.
+            // label; the TextBlock Tag carries the group property name with it.
             string xaml = XamlWriter.Save(b);
 
             dataObject = new DragObject();
