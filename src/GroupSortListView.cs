@@ -257,9 +257,9 @@ namespace MyListView {
 		}
 
 		/// <summary>
-		/// This replaces any earlier sort, so only one sort key is active at a time. Through Items
-		/// it works on the shared default view of ItemsSource, so other controls bound to the same
-		/// source see the same order.
+		/// This replaces any earlier sort, so only one sort key is active at a time. It works on
+		/// the shared default view of ItemsSource, so other controls bound to the same source see
+		/// the same order.
 		/// </summary>
 		private void Sort(string sortBy, ListSortDirection direction) {
 
