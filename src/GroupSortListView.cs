@@ -190,9 +190,6 @@ namespace MyListView {
 		private void GridViewColumnHeaderPreviewMouseMoveHandler(object sender, RoutedEventArgs e) {
 			MouseEventArgs tMouseEventArgs = e as MouseEventArgs;
 
-			//Get the mouse position relative to this control
-			Point position = tMouseEventArgs.GetPosition(this);
-
 			if (tMouseEventArgs.LeftButton == MouseButtonState.Pressed) {
 
 				GridViewColumnHeader tGridViewColumnHeader = FindVisualAncestorByType<GridViewColumnHeader>(e.OriginalSource as DependencyObject);
@@ -206,9 +203,6 @@ namespace MyListView {
 						tGroupPropertyName = tColumn.GroupPropertyName;
 
 					if (tGroupPropertyName != "") {
-
-						//Identify the column header to begin dragging
-						GridViewColumnHeader tColumnHeader = FindVisualAncestorByType<GridViewColumnHeader>(e.OriginalSource as DependencyObject);
 
 						//Serialize the Border and TextBlock children within the ColumnHeader
 						SerializeGroupObject(tGroupPropertyName, tColumn.Header.ToString());
@@ -383,7 +377,6 @@ namespace MyListView {
 		private bool RemoveGroupEventHookedup = false;
 
 		private DragObject dataObject = null;
-		Point startPoint = new Point();
 
 		#endregion
 

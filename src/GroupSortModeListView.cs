@@ -189,7 +189,7 @@ namespace MyListView
 
         private void GridViewColumnHeaderClickHandler(object sender, RoutedEventArgs e)
         {
-            GridViewColumnHeader headerClicked = FindVisualAncestorByType<GridViewColumnHeader>(e.OriginalSource as DependencyObject); ;
+            GridViewColumnHeader headerClicked = FindVisualAncestorByType<GridViewColumnHeader>(e.OriginalSource as DependencyObject);
             // Padding headers fill the space right of the last column and have no column to sort
             // by.
             if (headerClicked != null && headerClicked.Role != GridViewColumnHeaderRole.Padding)
@@ -296,8 +296,6 @@ namespace MyListView
                         // headers start no drag and fall through to normal sorting.
                         if (groupPropName != "")
                         {
-                            GridViewColumnHeader DragableHeader = FindVisualAncestorByType<GridViewColumnHeader>(e.OriginalSource as DependencyObject);
-                            
                             SerializeGroupObject(groupPropName, column.Header.ToString());
                             if (dataObject != null)
                             {
