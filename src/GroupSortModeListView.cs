@@ -161,19 +161,19 @@ namespace MyListView
 
         private ContextMenu GetContextMenu()
         {
-            ContextMenu m1 = new ContextMenu();
+            ContextMenu contextMenu = new ContextMenu();
             groupMenuItem = new MenuItem();
             groupMenuItem.Header = "Allow Grouping" ;
-            groupMenuItem.Click += new RoutedEventHandler(m1_Click);
+            groupMenuItem.Click += new RoutedEventHandler(groupMenuItem_Click);
 
-            m1.Items.Add(groupMenuItem);
-            return m1 ;
+            contextMenu.Items.Add(groupMenuItem);
+            return contextMenu ;
         }
         /// <summary>
         /// Toggles grouping mode and keeps the menu check mark in step with it, so the two never
         /// disagree.
         /// </summary>
-        private void m1_Click(object sender, System.Windows.RoutedEventArgs e)
+        private void groupMenuItem_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             if (InGroupingMode)
             {
